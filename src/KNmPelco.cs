@@ -310,18 +310,17 @@ namespace KNmPelcoBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // Connection errors during login are returned as 0 with the message in p_txtError,
-                // not thrown. InicializaServer depends on this to avoid recursing through another
-                // reconnect.
+                // Connection errors during login are returned as a failed login, 1 with the message
+                // in p_txtError, not thrown; InicializaServer then throws that message.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -193,6 +193,18 @@ namespace KNmPelcoBD.Tests
         }
 
         [Fact]
+        public void ProgramLoginOnALostSessionFails()
+        {
+            Login("ana");
+            ReiniciarServidor();
+
+            object datos;
+            string error;
+            Assert.Equal(1, pelco.ProgramLogin(new object[] { "ana" }, out datos, out error));
+            Assert.NotEmpty(error);
+        }
+
+        [Fact]
         public void DisposeClosesTheChannel()
         {
             Login("ana");
