@@ -148,19 +148,19 @@ namespace KNmPelcoBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] _Data;
+            object[] _Data = null;
             // DBNull from COM becomes { "" }. Any other value that is not an object[] fails the
             // cast and is reported through the general catch.
-            if (Data is DBNull)
-            {
-                _Data = new object[1];
-                _Data[0] = "";
-            }
-            else
-                _Data = (object[])Data;
-
             try
             {
+                if (Data is DBNull)
+                {
+                    _Data = new object[1];
+                    _Data[0] = "";
+                }
+                else
+                    _Data = (object[])Data;
+
                 return com.AS_DataRequest(ProviderName, _Data);
             }
             catch (FaultException ex)
@@ -331,17 +331,17 @@ namespace KNmPelcoBD
         public int Generic(object pDataIN, out object pDataOUT)
         {
             Object[] _pDataIN;
-            if (pDataIN is DBNull)
-            { 
-                // DBNull from COM becomes { "" } so the contract receives an array.
-                _pDataIN = new object[1];
-                _pDataIN[0] = "";
-            }
-            else
-                _pDataIN = (object[])pDataIN;
-
             try
             {
+                if (pDataIN is DBNull)
+                { 
+                    // DBNull from COM becomes { "" } so the contract receives an array.
+                    _pDataIN = new object[1];
+                    _pDataIN[0] = "";
+                }
+                else
+                    _pDataIN = (object[])pDataIN;
+
                 object[] _retorno;
                 int _result = com.Generic(_pDataIN, out _retorno);
                 pDataOUT = _retorno;
