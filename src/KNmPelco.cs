@@ -562,13 +562,15 @@ namespace KNmPelcoBD
 
         /// <summary>
         /// Keeps both values for reconnects and replaces the current channel. The previous channel
-        /// is not closed here.
+        /// is aborted, as after a lost session it cannot be closed cleanly.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
             var sw = new ServiceWrapper<ServiceReference.IKNmPelcoWCF>(valueA, valueB);
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = sw.Channel;
         }
         private void OnChannelFaulted(Object sender, EventArgs e)
