@@ -14,7 +14,7 @@ namespace KNmPelcoBD
         /// <summary>
         /// Must be called first; it creates the channel all other calls use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         Int32 ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
 

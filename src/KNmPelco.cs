@@ -541,8 +541,8 @@ namespace KNmPelcoBD
             }
         }
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
         
         /// <summary>
         /// Reopens the channel with the stored settings and logs in again with the stored input.
@@ -552,7 +552,7 @@ namespace KNmPelcoBD
         {
             // Login must follow the new channel, because the service contract requires a session
             // and the old session state is lost.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -564,11 +564,11 @@ namespace KNmPelcoBD
         /// Keeps both values for reconnects and replaces the current channel. The previous channel
         /// is aborted, as after a lost session it cannot be closed cleanly.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            var sw = new ServiceWrapper<ServiceReference.IKNmPelcoWCF>(valueA, valueB);
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            var sw = new ServiceWrapper<ServiceReference.IKNmPelcoWCF>(pStServidor, pStPuerto);
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = sw.Channel;

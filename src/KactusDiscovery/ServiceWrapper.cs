@@ -4,15 +4,15 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Opens a session channel of contract T to the application server at
-    /// net.tcp://{valueA}:{valueB}/{name of T}; valueA is the host and valueB the port.
+    /// net.tcp://{servidor}:{puerto}/{name of T}.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
-            var address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            var address = new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name);
             Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address).CreateChannel();
         }
     }
