@@ -299,8 +299,7 @@ namespace KNmPelcoBD
             {
                 // Input is stored before the call so a later reconnect can repeat this login.
                 g_data_in = p_data_in;
-                Object[] _pDataIN = (object[])p_data_in;
-                int _retorno = com.ProgramLogin(_pDataIN, out retorno, out p_txtError);
+                int _retorno = com.ProgramLogin((object[])p_data_in, out retorno, out p_txtError);
                 p_data_out = retorno; 
                 return _retorno; 
             }
@@ -370,8 +369,7 @@ namespace KNmPelcoBD
         {
             try
             {
-                DateTime _retorno = com.BuscarFechaServidor();
-                return _retorno;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -420,10 +418,8 @@ namespace KNmPelcoBD
         {
             try
             {
-                Object[] _pArrPrograma;
-                _pArrPrograma = (object[])pArrPrograma;
                 object[] _result;
-                com.BuscarPathProgramaArreglo(_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _result);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _result);
                 pDataOUT = _result; 
             }
             catch (FaultException ex)
@@ -448,10 +444,7 @@ namespace KNmPelcoBD
         {
             try
             {
-                Object[] _pDataIN;
-                _pDataIN = (object[])pDataIN;
-                Int32 _retorno = com.GenerarRMT(_pDataIN);
-                return _retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -475,9 +468,7 @@ namespace KNmPelcoBD
         {
             try
             {
-                Object[] _pDataIN;
-                _pDataIN = (object[])pDataIN;
-                com.AsignaEmpresa(_pDataIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -501,10 +492,8 @@ namespace KNmPelcoBD
         {
             try
             {
-                Object[] _pDataIN;
-                _pDataIN = (object[])pDataIN;
                 object[] _retorno;
-                Int32 _result = com.EjecutarSQL(_pDataIN, out _retorno,out pStError);
+                Int32 _result = com.EjecutarSQL((object[])pDataIN, out _retorno,out pStError);
                 pDataOUT = _retorno; 
                 return _result;
             }
@@ -514,13 +503,11 @@ namespace KNmPelcoBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // The cast is repeated here because the try block's locals are out of scope in the
-                // catch.
+                // The locals are declared again here because the try block's are out of scope in
+                // the catch.
                 InicializaServer();
-                object[] _pDataIN;
-                _pDataIN = (object[])pDataIN;
                 object[] _retorno;
-                Int32 _result = com.EjecutarSQL(_pDataIN, out _retorno,out pStError);
+                Int32 _result = com.EjecutarSQL((object[])pDataIN, out _retorno,out pStError);
                 pDataOUT = _retorno;
                 return _result;
             }
@@ -528,10 +515,8 @@ namespace KNmPelcoBD
             {
                 // SQL is run again after a timeout even if the first run completed on the server.
                 InicializaServer();
-                Object[] _pDataIN;
-                _pDataIN = (object[])pDataIN;
                 object[] _retorno;
-                Int32 _result = com.EjecutarSQL(_pDataIN, out _retorno, out pStError);
+                Int32 _result = com.EjecutarSQL((object[])pDataIN, out _retorno, out pStError);
                 pDataOUT = _retorno;
                 return _result;
             }
